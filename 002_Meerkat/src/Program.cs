@@ -1,0 +1,21 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Storage;
+
+namespace Meerkat
+{   
+    static class Program
+    {
+        /// <summary>
+        /// All setup and the game loop live in the Application singleton.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            Application.Instance.Run();
+        }
+    }
+}
