@@ -221,7 +221,7 @@ namespace Meerkat.Menus
         /// </summary>
         private void OnButtonPressed(object sender, ButtonPressedArgs args)
         {
-            if (args.Button == Button.Back || args.Button == Button.Start)
+            if (args.Button == Meerkat.Util.Button.Back || args.Button == Meerkat.Util.Button.Start)
                 Application.Instance.States.Pop();
         }
 

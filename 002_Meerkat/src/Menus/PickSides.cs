@@ -12,7 +12,7 @@ namespace Meerkat.Menus
     /// Team selection screen: each connected gamepad moves its icon between the red and blue
     /// columns, confirms with Accept, and the match starts once every player on a side is ready.
     /// </summary>
-    internal class PickSides : Meerkat.Util.IState
+    internal class PickSides : Meerkat.IState
     {
         /// <summary>
         /// The member order matters: Left subtracts one and Right adds one, so None sits between

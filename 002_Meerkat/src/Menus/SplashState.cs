@@ -152,8 +152,8 @@ namespace Meerkat.Menus
         /// </summary>
         private void OnButtonPressed(object sender, ButtonPressedArgs args)
         {
-            if (args.Button == Button.Accept ||
-                    args.Button == Button.Start)
+            if (args.Button == Meerkat.Util.Button.Accept ||
+                    args.Button == Meerkat.Util.Button.Start)
             {
                 m_etat = Etat.FadeOut;
             }

@@ -67,7 +67,7 @@ namespace Meerkat.Menus
         /// The column widths are measured as rows are added, so items that grow later are not taken
         /// into account.
         /// </summary>
-        public void AddRow(MenuItem[] columns)
+        public void AddRow(params MenuItem[] columns)
         {
             // A row with the wrong number of columns is logged and dropped.
             if (columns.Length != m_nb_columns)

@@ -106,11 +106,11 @@ namespace Meerkat.Menus
             // If the splash screen is not fading out.
             if (m_etat != Etat.FadeOut)
             {
-                if (args.Button == Button.Back)
+                if (args.Button == Meerkat.Util.Button.Back)
                 {
                     m_etat = Etat.FadeOut;
                 }
-                else if (args.Button == Button.Buy && Marketplace.CanPurchase(args.Player))
+                else if (args.Button == Meerkat.Util.Button.Buy && Marketplace.CanPurchase(args.Player))
                 {
                     // Open the marketplace.
                     Guide.ShowMarketplace(args.Player);

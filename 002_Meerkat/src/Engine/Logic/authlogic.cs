@@ -435,7 +435,7 @@ namespace Meerkat.Engine.Logic
             if (m_game_state == GameState.Playing)
             {
                 // try to create a new item
-                if (m_settings.game_mode != GameMode.Off)
+                if (m_settings.game_mode != GameMode.NoItems)
                 {
                     // The chance is per frame; at 60 fps Normal gives about one item every 10 s
                     // and High about one every 2.5 s.

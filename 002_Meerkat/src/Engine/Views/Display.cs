@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Meerkat.Engine.Logic;
 using Meerkat.Util;
-using Meerkat.Util.Debugging;
 
 namespace Meerkat.Engine.Views
 {

@@ -97,7 +97,7 @@ namespace Meerkat.Engine.Views
             {
                 // Arrows are drawn only while the match is running and the controller is
                 // connected.
-                if (m_input.Controllers[index].IsConnected && Engine.Instance.Logic.GameState == Logic.GameState.Running)
+                if (m_input.Controllers[index].IsConnected && Engine.Instance.Logic.GameState == Logic.GameState.Playing)
                 {
                     if (m_input.Controllers[index].GetPosition() == Vector2.Zero)
                     {

@@ -10,7 +10,7 @@ namespace Meerkat.Engine.Views
         Display m_display;
         Color m_color;
 
-        public DrawScoreProcess(Meerkat.Engine.Display display)
+        public DrawScoreProcess(Meerkat.Engine.Views.Display display)
         {
             m_display = display;
             m_color = new Color(0xDC, 0xDC, 0x00);

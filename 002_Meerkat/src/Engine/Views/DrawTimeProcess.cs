@@ -11,7 +11,7 @@ namespace Meerkat.Engine.Views
         Display m_display;
         Color m_color;        
 
-        public DrawTimeProcess(Meerkat.Engine.Display display)
+        public DrawTimeProcess(Meerkat.Engine.Views.Display display)
         {
             m_display = display;
 
