@@ -54,13 +54,21 @@ namespace Meerkat.Tests
             Keyboard.SetState(new KeyboardState());
             Item.ItemTypeCount = s_item_type_count;
             Engine.Engine.Instance.GameSettings = s_settings;
-            typeof(Application).GetField("m_random", System.Reflection.BindingFlags.NonPublic |
-                System.Reflection.BindingFlags.Instance).SetValue(App, new System.Random(7));
+            UseRandom(new System.Random(7));
             App.ExitRequested = false;
             App.States.Clear();
             Menu.SetController(new AnyController());
             Cues.Clear();
             Frames(1);
+        }
+
+        /// <summary>
+        /// The game draws every chance from Application.Random.
+        /// </summary>
+        public static void UseRandom(System.Random random)
+        {
+            typeof(Application).GetField("m_random", System.Reflection.BindingFlags.NonPublic |
+                System.Reflection.BindingFlags.Instance).SetValue(App, random);
         }
 
         /// <summary>
@@ -138,6 +146,16 @@ namespace Meerkat.Tests
         }
 
         /// <summary>
+        /// To the main menu, then a match with the settings changed as given.
+        /// </summary>
+        public static void StartMatch(System.Func<GameSettings, GameSettings> change)
+        {
+            ToMainMenu();
+            Engine.Engine.Instance.GameSettings = change(Engine.Engine.Instance.GameSettings);
+            PickSidesAndPlay();
+        }
+
+        /// <summary>
         /// New Game, pad One picks Red and pad Two Blue, both accept: the match starts.
         /// </summary>
         public static void StartMatch()
@@ -159,9 +177,62 @@ namespace Meerkat.Tests
             Assert.Same(Engine.Engine.Instance, Top);
         }
 
-        public static Object Player(Team team)
+        public static Object Red { get { return Logic.RedTeam.Players[0]; } }
+        public static Object Blue { get { return Logic.BlueTeam.Players[0]; } }
+        public static Object Ball { get { return Logic.Objects.Values.Single(o => o.Type == ObjectType.Ball); } }
+
+        public static Vector2 Center(Object obj)
         {
-            return team.Players[0];
+            return new Vector2(obj.Dimensions.X + obj.Dimensions.Width / 2, obj.Dimensions.Y + obj.Dimensions.Height / 2);
+        }
+
+        public static void UntilPlaying()
+        {
+            Until(() => Logic.GameState == GameState.Playing, 200);
+        }
+
+        /// <summary>
+        /// Steers a pad's player with the left stick until it stands at the logic point.
+        /// </summary>
+        public static void DriveTo(PlayerIndex pad, Object player, int x, int y)
+        {
+            for (int i = 0; i < 300; ++i)
+            {
+                Vector2 way = new Vector2(x - player.Dimensions.X, player.Dimensions.Y - y);
+                if (way.Length() < 10 && Logic.GetVelocity(player.Id).Length() < 20)
+                    break;
+                Hold(pad, way / System.Math.Max(way.Length(), 80), Vector2.Zero, 1);
+            }
+            Hold(pad, Vector2.Zero, Vector2.Zero, 1);
+        }
+
+        /// <summary>
+        /// Once play runs, the other side's player steps up out of the way and the scorer runs the
+        /// ball into the far goal: pad One plays red, who scores on the right, pad Two blue.
+        /// </summary>
+        public static void ScoreGoal(bool red)
+        {
+            UntilPlaying();
+            Team team = red ? Logic.RedTeam : Logic.BlueTeam;
+            int score = team.Score;
+            Hold(red ? PlayerIndex.Two : PlayerIndex.One, new Vector2(0, 1), Vector2.Zero, 40);
+            Hold(red ? PlayerIndex.Two : PlayerIndex.One, Vector2.Zero, Vector2.Zero, 1);
+            Vector2 goal = new Vector2(red ? 1250 : 30, 300);
+            for (int i = 0; i < 900 && team.Score == score; ++i)
+            {
+                Vector2 ball = Center(Ball);
+                Vector2 player = Center(team.Players[0]);
+                Vector2 way = goal - ball;
+                way.Normalize();
+                Vector2 offset = player - ball;
+                Vector2 aside = new Vector2(-way.Y, way.X) * (offset.X * -way.Y + offset.Y * way.X < 0 ? -70 : 70);
+                // Behind the ball, the player pushes it to the goal; else it goes round to get there.
+                Vector2 stick = offset.X * way.X + offset.Y * way.Y < -25 ? ball - way * 30 - player : ball + aside - way * 40 - player;
+                stick.Normalize();
+                Hold(red ? PlayerIndex.One : PlayerIndex.Two, new Vector2(stick.X, -stick.Y), Vector2.Zero, 1);
+            }
+            Connect(PlayerIndex.One, PlayerIndex.Two);
+            Assert.True(team.Score > score, "No goal.");
         }
 
         /// <summary>

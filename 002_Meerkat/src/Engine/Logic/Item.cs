@@ -596,7 +596,7 @@ namespace Meerkat.Engine.Logic
                             {
                                 Vector2 vec;
 
-                                vec = vector - new Vector2(obj.Dimensions.Location.X, obj.Dimensions.Location.Y);
+                                vec = new Vector2(obj.Dimensions.Location.X, obj.Dimensions.Location.Y) - vector;
 
                                 vec.Normalize();
 
