@@ -163,6 +163,13 @@ namespace Meerkat.Tests
             Frames(5);
             Assert.True(Ball.Dimensions.X < 300 && Blue.Dimensions.X < 300);
             Assert.Empty(Logic.GetItemsInEffect(Ball));
+
+            Press(PlayerIndex.One, Buttons.Start);
+            Push(PlayerIndex.One, 0, -1);
+            Press(PlayerIndex.One, Buttons.A);
+            Press(PlayerIndex.One, Buttons.A);
+            Assert.True(Drew("item_chaos"));
+            Assert.Equal(new[] { "1 (1)", "0 (0)", "Total", "1 (1)", "0 (0)", "<< Previous Page", "Back" }, Texts.Skip(Texts.Count - 7));
         }
     }
 }

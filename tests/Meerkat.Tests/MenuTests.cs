@@ -32,6 +32,7 @@ namespace Meerkat.Tests
             int rest = Until(() => Top == MainMenu.Instance, 200);
             Assert.InRange(rest, 70, 80);
             Frames(1);
+            Assert.True(Drew("bg_menu"));
             Assert.Equal(new[] { "New Game", "Options", "Credits", "Buy Full Version", "Quit" }, Texts);
         }
 
