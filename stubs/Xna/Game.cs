@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework
     /// Run() plays the game from the terminal (see Terminal); RunOneFrame() runs one frame, so
     /// that a test drives the game frame by frame.
     /// </summary>
-    public class Game : IDisposable
+    public class Game
     {
         /// <summary>
         /// 1/60 s, as close as TimeSpan ticks get, like XNA's fixed step.
@@ -100,10 +100,6 @@ namespace Microsoft.Xna.Framework
         }
 
         protected virtual void Draw(GameTime game_time)
-        {
-        }
-
-        public void Dispose()
         {
         }
     }

@@ -42,7 +42,6 @@ namespace Microsoft.Xna.Framework
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
         public static Vector2 operator -(Vector2 a) { return new Vector2(-a.X, -a.Y); }
-        public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.X * b.X, a.Y * b.Y); }
         public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
         public static Vector2 operator *(float s, Vector2 a) { return new Vector2(a.X * s, a.Y * s); }
         public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
@@ -51,7 +50,6 @@ namespace Microsoft.Xna.Framework
 
         public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
         public override int GetHashCode() { return X.GetHashCode() ^ Y.GetHashCode(); }
-        public override string ToString() { return String.Format("{{X:{0} Y:{1}}}", X, Y); }
     }
 
     public struct Point

@@ -35,7 +35,7 @@ namespace Meerkat.Tests
             Assert.Equal(GameState.Playing, Logic.GameState);
             Assert.Equal("SUDDEN DEATH", Texts[0]);
             Assert.Contains("sudden_death", Cues);
-            Assert.Single(Cues.Where(cue => cue == "siren"));
+            Assert.Single(Cues, cue => cue == "siren");
 
             ScoreGoal(false);
             Assert.Equal(GameState.GameOver, Logic.GameState);

@@ -198,6 +198,20 @@ namespace Meerkat.Tests
         }
 
         [Fact]
+        public void BuyingOnTheTrialScreenAtQuitReturnsToTheFullMainMenu()
+        {
+            ToMainMenu();
+            Push(PlayerIndex.One, 0, 1);
+            Press(PlayerIndex.One, Buttons.A);
+            Frames(30);
+            Guide.SetTrialMode(false);
+            Until(() => Top == MainMenu.Instance, 60);
+            Frames(1);
+            Assert.False(App.ExitRequested);
+            Assert.Equal(new[] { "New Game", "Options", "Credits", "Quit" }, Texts);
+        }
+
+        [Fact]
         public void TrialSettingsAreShortSingleGamesWithTheFirstNineItemTypes()
         {
             Reset();
