@@ -160,8 +160,7 @@ namespace Meerkat.Tests
         /// </summary>
         public static void StartMatch()
         {
-            ToMainMenu();
-            PickSidesAndPlay();
+            StartMatch(settings => settings);
         }
 
         /// <summary>
