@@ -239,6 +239,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
+        public void Dispose()
+        {
+        }
+
         public void Draw(Texture2D texture, Rectangle destination, Color color)
         {
             Drawn.Add(new DrawRecord { Texture = texture.ToString(), Destination = destination, Color = color });

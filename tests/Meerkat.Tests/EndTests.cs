@@ -3,6 +3,7 @@ using Meerkat.Engine;
 using Meerkat.Engine.Logic;
 using Meerkat.Menus;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static Meerkat.Tests.Play;
@@ -20,6 +21,17 @@ namespace Meerkat.Tests
             return settings;
         }
 
+        /// <summary>
+        /// The match's music cue, which its view keeps to itself.
+        /// </summary>
+        private static Cue Music()
+        {
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object view = ((System.Collections.IList)typeof(Engine.Engine).GetField("m_views", hidden).GetValue(Engine.Engine.Instance))[0];
+            object sound = view.GetType().GetField("m_sound", hidden).GetValue(view);
+            return (Cue)sound.GetType().GetField("m_music", hidden).GetValue(sound);
+        }
+
         [Fact]
         public void ClockSoundsTheSirenAtOneMinuteThenATieGoesToSuddenDeathWhichTheNextGoalEnds()
         {
@@ -30,8 +42,11 @@ namespace Meerkat.Tests
             Assert.InRange(Logic.TimeRemaining.TotalSeconds, 59.9, 60);
             Assert.Equal("59.99", Texts[0]);
 
+            Cue music = Music();
             Until(() => Logic.TimeRemaining == System.TimeSpan.Zero, 3700);
             Frames(1);
+            Assert.True(music.IsStopped);
+            Assert.Equal("sudden_death", Music().Name);
             Assert.Equal(GameState.Playing, Logic.GameState);
             Assert.Equal("SUDDEN DEATH", Texts[0]);
             Assert.Contains("sudden_death", Cues);

@@ -19,9 +19,10 @@ namespace Meerkat.Tests
         {
             public int Type;
             public double Chance = 1;
+            public int Least = int.MinValue;
 
             public override int Next(int max_value) { return Type; }
-            public override int Next(int min_value, int max_value) { return min_value; }
+            public override int Next(int min_value, int max_value) { return System.Math.Max(min_value, Least); }
             public override double NextDouble() { return Chance; }
         }
 
@@ -132,6 +133,19 @@ namespace Meerkat.Tests
             Assert.Equal(800f, (float)Ball.Extra["max_velocity"]);
             Assert.Equal(36, Red.Dimensions.Width);
             Assert.Equal(40, Ball.Dimensions.Width);
+        }
+
+        [Fact]
+        public void WindWithNoDirectionPushesNothing()
+        {
+            ScriptedRandom random = StartWithItem(ItemType.Wind, GameMode.Normal);
+            random.Least = 0;
+            PickUp(random, ItemType.Wind);
+            Rectangle ball = Ball.Dimensions, blue = Blue.Dimensions;
+            Frames(30);
+            Assert.True(InForce(ItemType.Wind));
+            Assert.Equal(ball, Ball.Dimensions);
+            Assert.Equal(blue, Blue.Dimensions);
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System.Linq;
 using Meerkat.Engine;
 using Meerkat.Engine.Logic;
 using Meerkat.Menus;
+using Meerkat.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -55,6 +56,24 @@ namespace Meerkat.Tests
             Assert.Equal(new[] { PlayerIndex.Two }, Engine.Engine.Instance.GameSettings.blue_team);
             Assert.Single(Logic.RedTeam.Players);
             Assert.Single(Logic.BlueTeam.Players);
+        }
+
+        [Fact]
+        public void ThreePlayersOfASideLineUpApart()
+        {
+            ToMainMenu();
+            Connect(PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three, PlayerIndex.Four);
+            Press(PlayerIndex.One, Buttons.A);
+            Push(PlayerIndex.One, -1, 0);
+            Push(PlayerIndex.Three, -1, 0);
+            Push(PlayerIndex.Four, -1, 0);
+            Push(PlayerIndex.Two, 1, 0);
+            foreach (PlayerIndex pad in new[] { PlayerIndex.One, PlayerIndex.Three, PlayerIndex.Four, PlayerIndex.Two })
+                Press(pad, Buttons.A);
+
+            Assert.Same(Engine.Engine.Instance, Top);
+            int[] ys = Logic.RedTeam.Players.Select(p => p.Dimensions.Y).OrderBy(y => y).ToArray();
+            Assert.Equal(new[] { 178, 268, 358 }, ys);
         }
 
         [Fact]
@@ -148,6 +167,37 @@ namespace Meerkat.Tests
             Assert.Equal(1, Logic.BlueTeam.StatsSeries.OwnGoals);
             Assert.Equal(1, Logic.RedTeam.StatsCurrentGame.GoalsScored);
             Assert.Contains("own_goal", Cues);
+        }
+
+        /// <summary>
+        /// On its first update, a process adds one that adds no other.
+        /// </summary>
+        private class Spawner : Process
+        {
+            public bool Spawns = true;
+            public Spawner Spawned;
+            public int Updates;
+
+            public override void Update()
+            {
+                if (++Updates == 1 && Spawns)
+                {
+                    Spawned = new Spawner { Spawns = false };
+                    ProcessManager.Add(Spawned);
+                }
+            }
+        }
+
+        [Fact]
+        public void AProcessMayAddAnotherWhileItsManagerRunsIt()
+        {
+            ProcessManager manager = new ProcessManager();
+            Spawner first = new Spawner();
+            manager.Add(first);
+            manager.Update();
+            manager.Update();
+            Assert.Equal(2, first.Updates);
+            Assert.Equal(1, first.Spawned.Updates);
         }
     }
 }

@@ -152,10 +152,10 @@ namespace Meerkat.Tests
             Frames(50);
             float first = Text("Project director").Destination.Y;
             Frames(10);
-            Assert.Equal(first - 10, Text("Project director").Destination.Y);
+            Assert.InRange(Text("Project director").Destination.Y, first - 14, first - 13);
 
             int frames = Until(() => Top == MainMenu.Instance, 3000);
-            Assert.InRange(frames, 1500, 2000);
+            Assert.InRange(frames, 1150, 1300);
         }
 
         [Theory]

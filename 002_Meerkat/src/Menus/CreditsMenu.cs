@@ -77,7 +77,7 @@ namespace Meerkat.Menus
 
         private AnyController m_controller;
 
-        private int m_first_pos_y;
+        private float m_first_pos_y;
         private int m_line_height;
         private List<Vector2> m_line_sizes;
 
@@ -144,12 +144,12 @@ namespace Meerkat.Menus
 
         public void Update(GameTime game_time)
         {
-            // The per-frame step is truncated to an int: at about 16.7 ms per frame it is 1.33 px,
-            // which moves 1 px. The actual speed therefore depends on the frame time.
+            // The per-frame step keeps its fraction: at about 16.7 ms per frame the text rises
+            // 1.33 px, so the speed does not depend on the frame time.
             m_controller.Update();
 
             // On monte le texte
-            m_first_pos_y -= (int)((game_time.ElapsedGameTime.TotalMilliseconds /
+            m_first_pos_y -= (float)((game_time.ElapsedGameTime.TotalMilliseconds /
                 ON_SCREEN_DURATION) * HEIGHT);
         }
 
@@ -193,6 +193,7 @@ namespace Meerkat.Menus
             }
 
             sprite_batch.End();
+            sprite_batch.Dispose();
 
             // The screen closes itself once no line is visible and the first line has passed above
             // TOP, which means all lines have scrolled by. The check on the first line keeps it

@@ -22,13 +22,16 @@ namespace Meerkat.Menus
         }
 
         public virtual bool Initialize() {
-            m_sprite_batch = new SpriteBatch(
-                Application.Instance.GraphicsDevice);
+            // The batch and the still's texture are made on the first start and reused after.
+            if (m_sprite_batch == null)
+                m_sprite_batch = new SpriteBatch(
+                    Application.Instance.GraphicsDevice);
             FocusFirst();
 
             // The still is copied once, when the menu starts. Its size is fixed at 1280x720, so
             // LastFrame has to match it or GetData will fail.
-            m_background = new Texture2D(Application.Instance.GraphicsDevice,
+            if (m_background == null)
+                m_background = new Texture2D(Application.Instance.GraphicsDevice,
                     1280, 720);
             Color[] pixel_data = new Color[1280 * 720];
             Application.Instance.LastFrame.GetData<Color>(pixel_data); 

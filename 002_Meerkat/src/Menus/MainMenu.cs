@@ -104,7 +104,9 @@ namespace Meerkat.Menus
 		
 		public bool Initialize()
 		{
-			m_sprite_batch = new SpriteBatch(Application.Instance.GraphicsDevice);
+			// Made on the first show and reused after.
+			if(m_sprite_batch == null)
+				m_sprite_batch = new SpriteBatch(Application.Instance.GraphicsDevice);
 			m_background = Application.Instance.ResourceManager.Sprites["bg_menu"];
 			CreateItems();
 			FocusFirst();

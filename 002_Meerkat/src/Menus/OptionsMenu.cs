@@ -160,13 +160,14 @@ namespace Meerkat.Menus
 
 		public void Draw(GameTime game_time)
 		{
-			// A new SpriteBatch is built on every draw call.
+			// A new SpriteBatch is built on every draw call and disposed once drawn.
 			SpriteBatch batch = new SpriteBatch(Application.Instance.GraphicsDevice);
 			batch.Begin();
 			
 			m_background.Draw(batch, Rectangle.Empty);
 			
 			batch.End();
+			batch.Dispose();
 			base.Draw();
 		}
 	}

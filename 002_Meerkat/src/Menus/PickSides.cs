@@ -228,7 +228,7 @@ namespace Meerkat.Menus
 
         public void Draw(GameTime game_time)
         {
-            // A new SpriteBatch is created on every frame.
+            // A new SpriteBatch is created on every frame and disposed at its end.
             SpriteBatch batch = new SpriteBatch(Application.Instance.GraphicsDevice);
             batch.Begin();
 
@@ -315,6 +315,7 @@ namespace Meerkat.Menus
             }
 
             batch.End();
+            batch.Dispose();
         }
 
         public void Dispose()

@@ -99,6 +99,7 @@ namespace Meerkat.Menus
             logo.Draw(sprite_batch, dest, m_alpha, false);
 
             sprite_batch.End();
+            sprite_batch.Dispose();
 
         }
 

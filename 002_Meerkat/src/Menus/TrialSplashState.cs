@@ -99,6 +99,7 @@ namespace Meerkat.Menus
             exit_button.Draw(sprite_batch, exit_button_rect, m_alpha, false);
 
             sprite_batch.End();
+            sprite_batch.Dispose();
         }
 
         void OnButtonPressed(object sender, ButtonPressedArgs args)

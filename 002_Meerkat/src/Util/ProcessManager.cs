@@ -4,7 +4,8 @@ namespace Meerkat.Util
 {
 	/// <summary>
 	/// Runs processes in insertion order; removal is deferred until the next Update so a process
-	/// can remove itself or another while the list is being iterated.
+	/// can remove itself or another while the list is being iterated, and a process added then
+	/// first runs on the next Update.
 	/// </summary>
 	public class ProcessManager
 	{
@@ -68,7 +69,7 @@ namespace Meerkat.Util
 			}
 			m_processes_to_remove.Clear();
 			
-			foreach(Process p in m_processes)
+			foreach(Process p in new List<Process>(m_processes))
 			{
 				p.Update();
 			}

@@ -510,11 +510,12 @@ namespace Meerkat.Engine.Logic
             m_weight = 0;
 
             // Next's upper bound is exclusive, so each component is in -50..48. If both are zero,
-            // Normalize gives NaN and the impulse below is NaN.
+            // there is no direction to normalize and the wind stays still.
             m_angle.X = Application.Instance.Random.Next(-50, 49);
             m_angle.Y = Application.Instance.Random.Next(-50, 49);
 
-            m_angle.Normalize();
+            if (m_angle != Vector2.Zero)
+                m_angle.Normalize();
         }
 
         public override void DetermineTarget(Object source)
@@ -961,10 +962,10 @@ namespace Meerkat.Engine.Logic
 
             foreach (Object target in m_targets)
             {
-                // The range is reduced by this item's own size, not the target's, so a larger
-                // target can extend past the right or bottom edge. Items are moved as well.
-                position.X = Application.Instance.Random.Next(Constants.InsideField.Left, Constants.InsideField.Right - m_dimensions.Width);
-                position.Y = Application.Instance.Random.Next(Constants.InsideField.Top, Constants.InsideField.Bottom - m_dimensions.Height);
+                // The range is reduced by the target's size, so every target stays inside the
+                // field. Items are moved as well.
+                position.X = Application.Instance.Random.Next(Constants.InsideField.Left, Constants.InsideField.Right - target.Dimensions.Width);
+                position.Y = Application.Instance.Random.Next(Constants.InsideField.Top, Constants.InsideField.Bottom - target.Dimensions.Height);
 
                 m_physics.SetPosition(target.Id, position);
             }

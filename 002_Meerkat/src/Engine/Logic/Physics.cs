@@ -192,8 +192,10 @@ namespace Meerkat.Engine.Logic
 			Vector2 position = ShiftToLogic(body_position, m_physics_objects[id].HalfWidth,
 				m_physics_objects[id].HalfHeight);
 			
-			// Flooring rounds negatives down: -0.05 in the world gives -1, not 0.
-			return new Point(ScaleToLogic(position.X), ScaleToLogic(position.Y));
+			// Half a logic unit is added before flooring, which rounds to the nearest unit: a
+			// position set in whole units, which float error can leave just below it (11.4999 in
+			// the world), reads back as set (115, not 114).
+			return new Point(ScaleToLogic(position.X + Scale / 2), ScaleToLogic(position.Y + Scale / 2));
 		}
 
 

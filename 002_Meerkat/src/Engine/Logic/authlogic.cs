@@ -466,8 +466,9 @@ namespace Meerkat.Engine.Logic
                 // advance game clock if it exists
                 AdjustGameClock(game_time);
 
-                // apply the rules of the game
-                ApplyRules();
+                // apply the rules of the game, unless the clock has just ended it
+                if (m_game_state == GameState.Playing)
+                    ApplyRules();
             }
             // if in the standby state, advance standby timer
             else if (m_game_state == GameState.StandbyPause ||
@@ -642,7 +643,7 @@ namespace Meerkat.Engine.Logic
 
                 // reverse offset on each iteration
                 if (offset > 1) offset = -offset;
-                else if (offset < 0) offset = -offset + 90;
+                else if (offset <= 0) offset = -offset + 90;
             }
         }
 

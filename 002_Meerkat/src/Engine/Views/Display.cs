@@ -87,15 +87,12 @@ namespace Meerkat.Engine.Views
 
         /// <summary>
         /// The default sprite comes back only when no other item of the same type is still
-        /// affecting the target. The early return then ends the loop for the remaining targets as
-        /// well.
+        /// affecting the target; the other targets are still looked at.
         /// </summary>
         private void OnItemDeactivated(object sender, ItemArgs args) {
             foreach (Logic.Object obj in args.Item.Targets) {
                 Logic.Item[] items = Engine.Instance.Logic.GetItemsInEffect(obj);
-                foreach (Logic.Item item in items) {
-                    if (item.ItemType == args.Item.ItemType) return;
-                }
+                if (items.Any(item => item.ItemType == args.Item.ItemType)) continue;
                 switch (args.Item.ItemType) {
                     case ItemType.Stop:
                         this.AssignDefaultSprite(obj);

@@ -34,6 +34,7 @@ namespace Meerkat.Engine.Views
 		public bool Initialize(GameSettings settings)
 		{
 			m_players.Clear();
+			m_controllers.Clear();
 			for(int i = 0; i < settings.red_team.Length; i++)
 			{
 				int player_id = Engine.Instance.Logic.RedTeam.Players[i].Id;
@@ -48,8 +49,8 @@ namespace Meerkat.Engine.Views
 			
 			foreach(PlayerIndex index in m_players.Keys)
 			{
-				// Controllers from an earlier Initialize are replaced but not cleared; their
-				// handlers stay attached to those objects.
+				// Controllers from an earlier Initialize are dropped above; their handlers stay
+				// attached to those objects.
 				m_controllers[index] = new Controller(index);
 				m_controllers[index].ButtonPressed += OnButtonPressed;
 			}

@@ -279,6 +279,7 @@ namespace Meerkat.Engine.Views
             {
                 // The process removes itself once 1500 ms have passed, but it still draws this one
                 // last frame if it is visible.
+                Engine.Instance.Logic.Goal -= OnGoal;
                 ProcessManager.Remove(this);
             }
 
@@ -319,8 +320,6 @@ namespace Meerkat.Engine.Views
 
         private void OnGoal(object sender, GoalArgs args)
         {
-            // Removal through the timeout path never unsubscribes, so this handler can still fire
-            // once after that.
             Engine.Instance.Logic.Goal -= OnGoal;
 
             ProcessManager.Remove(this);

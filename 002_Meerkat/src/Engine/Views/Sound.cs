@@ -18,9 +18,11 @@ namespace Meerkat.Engine.Views
 
         public void PlayMusic(string name) {
             // A new cue is taken when the old one has stopped or the name differs, because a
-            // stopped cue cannot be played again.
-            if (m_music.IsStopped || name != m_music.Name)
+            // stopped cue cannot be played again; a playing old one is stopped first.
+            if (m_music.IsStopped || name != m_music.Name) {
+                StopMusic();
                 m_music = Application.Instance.ResourceManager.SoundBank.GetCue(name);
+            }
 
             if (m_music.IsPaused) {
                 m_music.Resume();
@@ -56,8 +58,7 @@ namespace Meerkat.Engine.Views
         /// Each sound gets a new cue, so sounds can overlap.
         /// </summary>
         public void PlaySound(string name) {
-            Cue c = Application.Instance.ResourceManager.SoundBank.GetCue(name);
-            c.Play();
+            Application.Instance.ResourceManager.SoundBank.PlayCue(name);
         }
     }
 }
