@@ -159,23 +159,23 @@ namespace Meerkat.Engine.Logic
             // pick a random item type
             ItemType type = (ItemType)Application.Instance.Random.Next(Item.ItemTypeCount);
 
-            Item item2 = Item.CreateItem(type, m_physics);
+            Item item = Item.CreateItem(type, m_physics);
 
             // position the item
-            Rectangle r = item2.Dimensions;
+            Rectangle r = item.Dimensions;
             // The upper bound is exclusive and 50 short of the far edge so the item lies fully
             // inside; the field must be wider than 60 or Next throws.
             r.X = Application.Instance.Random.Next(Constants.InsideField.X + 10, (Constants.InsideField.X + Constants.InsideField.Width) - 50);
             r.Y = Application.Instance.Random.Next(Constants.InsideField.Y + 10, (Constants.InsideField.Y + Constants.InsideField.Height) - 50);
-            item2.Dimensions = r;
+            item.Dimensions = r;
 
             // register the object
-            AssignObject(item2);
+            AssignObject(item);
             // Must come after AssignObject because physics reports positions by Id.
-            m_physics.RegisterObject(item2);
+            m_physics.RegisterObject(item);
 
             // fire event
-            if (ItemCreated != null) ItemCreated(this, new ItemArgs(item2, type));
+            if (ItemCreated != null) ItemCreated(this, new ItemArgs(item, type));
         }
 
         #endregion
@@ -218,7 +218,7 @@ namespace Meerkat.Engine.Logic
             m_physics.RegisterObject(m_ball);
             // The cap is read by LimitBallVelocity and ApplyEffectToBall; the ball must always
             // have this key or the cast in ApplyEffectToBall fails.
-            m_ball.Extra["max_velocity"] = 800.0f;
+            m_ball.Extra["max_velocity"] = Constants.BallMaxVelocity;
 
             // create the red team
             for (int i = 0; i < m_settings.red_team.Length; ++i)
@@ -230,7 +230,7 @@ namespace Meerkat.Engine.Logic
                 m_red_team.Players.Add(obj);
                 m_physics.RegisterObject(obj);
                 // Without this key MovePlayer ignores the player.
-                obj.Extra["max_velocity"] = 400.0f;
+                obj.Extra["max_velocity"] = Constants.PlayerMaxVelocity;
             }
 
             // create blue team
@@ -242,7 +242,7 @@ namespace Meerkat.Engine.Logic
                     (int)Constants.PlayerSize.X, (int)Constants.PlayerSize.Y);
                 m_blue_team.Players.Add(obj);
                 m_physics.RegisterObject(obj);
-                obj.Extra["max_velocity"] = 400.0f;
+                obj.Extra["max_velocity"] = Constants.PlayerMaxVelocity;
             }
 
             // create walls
@@ -283,7 +283,7 @@ namespace Meerkat.Engine.Logic
             if (m_settings.time_limit != 0)
             {
                 // time_limit is in whole minutes; for example 5 gives 00:05:00.
-                m_time_remaining = new TimeSpan(0, (int)m_settings.time_limit, 0);
+                m_time_remaining = new TimeSpan(0, m_settings.time_limit, 0);
             }
             else
             {
@@ -441,9 +441,9 @@ namespace Meerkat.Engine.Logic
                     // and High about one every 2.5 s.
                     double prob = 0.0;
                     if (m_settings.game_mode == GameMode.Normal)
-                        prob = 1.0 / 600.0;
+                        prob = Constants.Normal_ItemSpawnProbability;
                     else if (m_settings.game_mode == GameMode.High)
-                        prob = 1.0 / 150.0;
+                        prob = Constants.High_ItemSpawnProbability;
 
                     if (Application.Instance.Random.NextDouble() < prob)
                     {
@@ -524,19 +524,19 @@ namespace Meerkat.Engine.Logic
         /// </summary>
         private void StandbyPause()
         {
-            m_standby_time_remaining = new TimeSpan(0, 0, 0, 0, 750);
+            m_standby_time_remaining = new TimeSpan(0, 0, 0, 0, Constants.StandbyPauseTime);
             ChangeGameState(GameState.StandbyPause);
         }
 
         private void StandbyFaceoff()
         {
-            m_standby_time_remaining = new TimeSpan(0, 0, 0, 0, 250);
+            m_standby_time_remaining = new TimeSpan(0, 0, 0, 0, Constants.StandbyFaceoffTime);
             ChangeGameState(GameState.StandbyFaceoff);
         }
 
         private void StandbyGoal()
         {
-            m_standby_time_remaining = new TimeSpan(0, 0, 0, 0, 1250);
+            m_standby_time_remaining = new TimeSpan(0, 0, 0, 0, Constants.StandbyGoalTime);
             ChangeGameState(GameState.StandbyGoal);
         }
 
@@ -595,7 +595,7 @@ namespace Meerkat.Engine.Logic
                 {
                     // The movement vector is multiplied by 400; for example (1, 0) gives an
                     // impulse of (400, 0).
-                    m_physics.ApplyImpulse(id, movement * 400.0f);
+                    m_physics.ApplyImpulse(id, movement * Constants.MovementStrength);
                 }
             }
         }
@@ -675,8 +675,8 @@ namespace Meerkat.Engine.Logic
             ResetBall();
             // Red starts on the left at x 150 and blue on the right at x 1100, which matches the
             // goal tests in ApplyRules.
-            ResetPlayers(m_red_team, 150);
-            ResetPlayers(m_blue_team, 1100);
+            ResetPlayers(m_red_team, Constants.RedStartX);
+            ResetPlayers(m_blue_team, Constants.BlueStartX);
         }
 
         #endregion
@@ -790,8 +790,8 @@ namespace Meerkat.Engine.Logic
             SetPlayersActive(false);
 
             // reset players to initial positions
-            ResetPlayers(m_red_team, 150);
-            ResetPlayers(m_blue_team, 1100);
+            ResetPlayers(m_red_team, Constants.RedStartX);
+            ResetPlayers(m_blue_team, Constants.BlueStartX);
         }
 
         /// <summary>
@@ -823,15 +823,13 @@ namespace Meerkat.Engine.Logic
         private void Faceoff(Team t)
         {
             Vector2 impulse;
-            impulse.X = 0;
-            impulse.Y = 0;
 
             double random = Application.Instance.Random.NextDouble() * Math.PI / 2 - Math.PI / 4;
             impulse.X = (float)Math.Cos(random);
             impulse.Y = (float)Math.Sin(random);
 
             // Sin and cos give a unit vector, so the impulse length is always 50.
-            impulse *= 50.0f;
+            impulse *= Constants.FaceoffStrength;
 
             if (t.Equals(m_red_team))
             {
@@ -946,7 +944,7 @@ namespace Meerkat.Engine.Logic
                     }
 
                     // allow ball effect to be applied
-                    m_time_remaining_to_effect = new TimeSpan(0, 0, 0, 0, 500);
+                    m_time_remaining_to_effect = new TimeSpan(0, 0, 0, 0, Constants.EffectLength);
 
                     // update statistics
                     if (m_red_team.Players.Contains(m_last_player_to_kick))
@@ -995,8 +993,8 @@ namespace Meerkat.Engine.Logic
                 if (ball_velocity.Length() < (float)m_ball.Extra["max_velocity"])
                 {
                     // step 3: must be within time limit
-                    m_physics.ApplyImpulse(m_ball.Id, effect * 200.0f *
-                        (m_time_remaining_to_effect.Milliseconds / 500.0f));
+                    m_physics.ApplyImpulse(m_ball.Id, effect * Constants.EffectStrength *
+                        (m_time_remaining_to_effect.Milliseconds / (float)Constants.EffectLength));
                 }
             }
         }
@@ -1010,7 +1008,7 @@ namespace Meerkat.Engine.Logic
         {
             // Expired items are collected into this list because removing them during the foreach
             // would break the enumeration.
-            List<Item> new_items_in_effect = new List<Item>(m_items_in_effect.Count);
+            List<Item> expired_items = new List<Item>(m_items_in_effect.Count);
             // The list is sorted with Item.Compare so effects run in a fixed order each frame.
             InsertionSort.Sort(m_items_in_effect, new Comparison<Item>(Item.Compare));
             foreach (Item item in m_items_in_effect)
@@ -1021,7 +1019,7 @@ namespace Meerkat.Engine.Logic
                 // look for items with time remaining <= 0 (scrap it)
                 if (item.TimeRemaining <= TimeSpan.Zero)
                 {
-                    new_items_in_effect.Add(item);
+                    expired_items.Add(item);
                 }
                 // advance item's clock
                 else
@@ -1031,7 +1029,7 @@ namespace Meerkat.Engine.Logic
             }
 
             // update and propogate deletion
-            foreach (Item item in new_items_in_effect)
+            foreach (Item item in expired_items)
             {
                 m_items_in_effect.Remove(item);
                 if (ItemDeactivated != null)

@@ -408,7 +408,7 @@ namespace Meerkat.Engine.Logic
             {
                 foreach (Object target in m_targets)
                 {
-                    target.Extra["max_velocity"] = 400f;
+                    target.Extra["max_velocity"] = Constants.PlayerMaxVelocity;
                 }
             }
         }
@@ -442,14 +442,14 @@ namespace Meerkat.Engine.Logic
             {
                 foreach (Object target in m_targets)
                 {
-                    target.Extra["max_velocity"] = 800f;
+                    target.Extra["max_velocity"] = Constants.PlayerMaxVelocity * Constants.ItemFastMultiplier;
                 }
             }
             else
             {
                 foreach (Object target in m_targets)
                 {
-                    target.Extra["max_velocity"] = 400f;
+                    target.Extra["max_velocity"] = Constants.PlayerMaxVelocity;
                 }
             }
         }
@@ -483,14 +483,14 @@ namespace Meerkat.Engine.Logic
             {
                 foreach (Object target in m_targets)
                 {
-                    target.Extra["max_velocity"] = 200f;
+                    target.Extra["max_velocity"] = Constants.PlayerMaxVelocity * Constants.ItemSlowMultiplier;
                 }
             }
             else
             {
                 foreach (Object target in m_targets)
                 {
-                    target.Extra["max_velocity"] = 400f;
+                    target.Extra["max_velocity"] = Constants.PlayerMaxVelocity;
                 }
             }
         }
@@ -538,7 +538,7 @@ namespace Meerkat.Engine.Logic
                     {
                         // An impulse is applied on every call while time remains, so the total
                         // push grows with the number of updates.
-                        m_physics.ApplyImpulse(target.Id, m_angle * 4.5f);
+                        m_physics.ApplyImpulse(target.Id, m_angle * Constants.ItemWindStrength);
                     }
                 }
             }
@@ -603,7 +603,7 @@ namespace Meerkat.Engine.Logic
 
                                 if (!float.IsNaN(vec.X) && !float.IsNaN(vec.Y))
                                 {
-                                    m_physics.ApplyImpulse(obj.Id, vec * 7f);
+                                    m_physics.ApplyImpulse(obj.Id, vec * Constants.ItemHeartStrength);
                                 }
                             }
                         }
@@ -693,8 +693,8 @@ namespace Meerkat.Engine.Logic
                     Rectangle dimensions;
                     dimensions = target.Dimensions;
 
-                    dimensions.Width = (int)(Constants.PlayerSize.X * 2f);
-                    dimensions.Height = (int)(Constants.PlayerSize.Y * 2f);
+                    dimensions.Width = (int)(Constants.PlayerSize.X * Constants.ItemGiantMultiplier);
+                    dimensions.Height = (int)(Constants.PlayerSize.Y * Constants.ItemGiantMultiplier);
                     target.Dimensions = dimensions;
 
                     m_physics.RegisterObject(target);
@@ -772,8 +772,8 @@ namespace Meerkat.Engine.Logic
                     Rectangle dimensions;
                     dimensions = target.Dimensions;
 
-                    dimensions.Width = (int)(Constants.BallSize.X * 0.5f);
-                    dimensions.Height = (int)(Constants.BallSize.Y * 0.5f);
+                    dimensions.Width = (int)(Constants.BallSize.X * Constants.ItemTinyBallMultiplier);
+                    dimensions.Height = (int)(Constants.BallSize.Y * Constants.ItemTinyBallMultiplier);
                     target.Dimensions = dimensions;
 
                     m_physics.RegisterObject(target);
@@ -803,7 +803,7 @@ namespace Meerkat.Engine.Logic
                     m_physics.RegisterObject(target);
                     m_physics.SetVelocity(target.Id, velocity);
 
-                    target.Extra["max_velocity"] = 800f;
+                    target.Extra["max_velocity"] = Constants.BallMaxVelocity;
                 }
             }
         }
@@ -856,7 +856,7 @@ namespace Meerkat.Engine.Logic
                     m_physics.RegisterObject(target);
                     // The ball is re-registered after the is_stone flag is set so the physics body
                     // reflects it, and it keeps 30% of its speed.
-                    m_physics.SetVelocity(target.Id, velocity * 0.3f);
+                    m_physics.SetVelocity(target.Id, velocity * Constants.ItemStoneInitialVelocityMultiplier);
 
                     m_transformed = true;
                 }
@@ -928,7 +928,7 @@ namespace Meerkat.Engine.Logic
 
                             if (!float.IsNaN(vec.X) && !float.IsNaN(vec.Y))
                             {
-                                m_physics.ApplyImpulse(obj.Id, vec * 6f);
+                                m_physics.ApplyImpulse(obj.Id, vec * Constants.ItemMagnetStrength);
                             }
                         }
                     }

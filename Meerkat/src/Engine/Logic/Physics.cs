@@ -87,42 +87,41 @@ namespace Meerkat.Engine.Logic
 					def.type = BodyType.Dynamic;
 					shape = new CircleShape();
 					((CircleShape)shape)._radius = ScaleFromLogic(obj.Dimensions.Width) / 2.0f;
-					def.linearDamping = 2.0f;
-					fixture.restitution = 0.9f;
-					fixture.density = 2.0f;
+					def.linearDamping = Constants.BallLinearDamping;
+					fixture.restitution = Constants.BallRestitution;
+					fixture.density = Constants.BallDensity;
 					// Balls narrower than the standard ball size get a much lighter, less damped
 					// body.
 					if(obj.Dimensions.Width < Constants.BallSize.X)
 					{
-						fixture.density = 0.02f;
-						def.linearDamping = 0.8f;
-						fixture.restitution = 0.9f;
+						fixture.density = Constants.BallDensity * Constants.ItemTinyBallDensityMultiplier;
+						def.linearDamping = Constants.ItemTinyBallDamping;
+						fixture.restitution = Constants.BallRestitution * Constants.ItemTinyBallRestitutionMultiplier;
 					}
 					// Only the key's presence matters; its value is ignored.
 					if(obj.Extra.ContainsKey("is_stone"))
-						fixture.density = 150.0f;
+						fixture.density = Constants.BallDensity * Constants.ItemStoneDensityMultiplier;
 					break;
 
 				case ObjectType.Item:
-					fixture.restitution = 0.7f;
+					fixture.restitution = Constants.ItemRestitution;
 					def.type = BodyType.Dynamic;
 					shape = new PolygonShape();
 					((PolygonShape)shape).SetAsBox(ScaleFromLogic(obj.Dimensions.Width) / 2.0f, ScaleFromLogic(obj.Dimensions.Height) / 2.0f);
-					// The density reuses the value of Scale, 0.1.
-					fixture.density = Scale;
-					def.linearDamping = 2.0f;
+					fixture.density = Constants.ItemDensity;
+					def.linearDamping = Constants.ItemLinearDamping;
 					def.fixedRotation = true;
 					break;
 
 				case ObjectType.Player:
 					def.type = BodyType.Dynamic;
-					def.linearDamping = 5.0f;
-					fixture.restitution = 1.5f;
+					def.linearDamping = Constants.PlayerLinearDamping;
+					fixture.restitution = Constants.PlayerRestitution;
 					// Players wider than the standard size get a far heavier body.
 					if(obj.Dimensions.Width > Constants.PlayerSize.X)
-						fixture.density = 60.0f;
+						fixture.density = Constants.PlayerDensity * Constants.ItemGiantDensityMultiplier;
 					else
-						fixture.density = 3.0f;
+						fixture.density = Constants.PlayerDensity;
 					shape = new PolygonShape();
 					((PolygonShape)shape).SetAsBox(ScaleFromLogic(obj.Dimensions.Width) / 2.0f,
 						ScaleFromLogic(obj.Dimensions.Height) / 2.0f);
@@ -176,7 +175,7 @@ namespace Meerkat.Engine.Logic
 		public Vector2 GetVelocity(int id)
 		{
 			Vector2 velocity = m_physics_objects[id].Body.GetLinearVelocity();
-			return new Vector2((float)ScaleToLogic(velocity.X), (float)ScaleToLogic(velocity.Y));
+			return new Vector2(ScaleToLogic(velocity.X), ScaleToLogic(velocity.Y));
 		}
 
 		public void SetVelocity(int id, Vector2 v)

@@ -153,13 +153,12 @@ namespace Meerkat.Engine.Views
 
         public override void Update()
         {
-                               // transition time
-            double t;          // 1250 ms
-            // t runs from 0 when standby starts to 1 when 1250 ms of standby remain used up, e.g.
+            double t;          // transition time
+            // t runs from 0 when standby starts to 1 when its 1250 ms are used up, e.g.
             // 625 ms remaining gives t = 0.5. Nothing clamps it, so a remaining time above 1250 ms
             // gives a negative t.
-            t = (1250d - Engine.Instance.Logic.StandbyTimeRemaining.TotalMilliseconds) 
-                / 1250d;
+            t = (Constants.StandbyGoalTime - Engine.Instance.Logic.StandbyTimeRemaining.TotalMilliseconds)
+                / Constants.StandbyGoalTime;
 
             SpriteBatch batch;
 
@@ -192,8 +191,8 @@ namespace Meerkat.Engine.Views
                         position = m_display.TranslateFromLogic(obj.Dimensions.Location);
 
                         // Players are drawn on a straight line from the location saved when this
-                        // process was created to their current logic location, which suggests the
-                        // logic has already placed them at their starting positions.
+                        // process was created to their current logic location, where the logic has
+                        // already placed them at their starting positions.
                         delta = position - m_origins[obj.Id];
 
                         position.X = (float)(m_origins[obj.Id].X + delta.X * t);
@@ -204,13 +203,13 @@ namespace Meerkat.Engine.Views
                         {
                             int m = 15;
 
-                            double B;
+                            double phase;
 
                             // phase of animation
-                            B = m - (t * m * 4) % (m * 2);
+                            phase = m - (t * m * 4) % (m * 2);
 
                             // add an animation effect to the position
-                            position.Y -= (int)(-(B * B) + (m * m));
+                            position.Y -= (int)(-(phase * phase) + (m * m));
                         }
 
                         // Draw the player at its new position.
