@@ -38,8 +38,7 @@ namespace Meerkat.Engine
         public GameMode game_mode;
 
         /// <summary>
-        /// time_limit is probably in minutes, but the units are decided by the logic code. A byte
-        /// caps both limits at 255.
+        /// time_limit is in minutes. A byte caps both limits at 255.
         /// </summary>
         public byte time_limit;
         public byte score_limit;
@@ -132,7 +131,7 @@ namespace Meerkat.Engine
             // because Dispose clears the list.
             if (m_views.Count == 0)
             {
-m_views.Add(new Views.HumanView());
+                m_views.Add(new Views.HumanView());
             }
             if (!m_views[0].Initialize(m_settings))
                 return false;

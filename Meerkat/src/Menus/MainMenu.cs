@@ -39,7 +39,7 @@ namespace Meerkat.Menus
 		private MainMenu()
 		{
 			m_align = Alignment.Center;
-			// -1 is passed to the Menu base class unchanged; its meaning lives there.
+			// -1 centres the menu vertically.
 			m_offset_y = -1;
 			// Made once and reused because Update toggles its Enabled state on every frame.
 			m_buy = new Button("Buy Full Version", this);

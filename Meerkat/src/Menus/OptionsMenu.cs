@@ -77,16 +77,15 @@ namespace Meerkat.Menus
 			
 			m_score = new Slider<int>("Score Limit", this, score_values.ToArray(), score_strings.ToArray(), settings.score_limit);
 
-			// The first entry is whatever GameMode value equals 0, labelled "No Items".
-			GameMode[] types = new GameMode[] {default(GameMode), GameMode.Normal, GameMode.High};
+			GameMode[] types = new GameMode[] {GameMode.NoItems, GameMode.Normal, GameMode.High};
 			string[] names = new string[] {"No Items", "Normal", "Extreme"};
 			
 			m_game_mode = new Slider<GameMode>("Game Mode", this, types, names, settings.game_mode);
 			
-			bool[] one_zero = new bool[2] {false, true};
+			bool[] off_on_values = new bool[2] {false, true};
 			string[] off_on = new string[2] {"Off", "On"};
 			
-			m_ball_effect = new Slider<bool>("Ball Effect", this, one_zero, off_on, settings.ball_effect);
+			m_ball_effect = new Slider<bool>("Ball Effect", this, off_on_values, off_on, settings.ball_effect);
 
 			Button back = new Button("Back", this);
 			back.OnClick += OnBack;

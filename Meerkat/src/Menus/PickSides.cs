@@ -129,8 +129,6 @@ namespace Meerkat.Menus
         /// </summary>
         private void CheckForAllReady()
         {
-            bool all_ready = true;
-
             List<PlayerIndex> red = new List<PlayerIndex>();
             List<PlayerIndex> blue = new List<PlayerIndex>();
 
@@ -160,7 +158,7 @@ namespace Meerkat.Menus
                 }
             }
 
-            if (all_ready && red.Count >= 1 && blue.Count >= 1)
+            if (red.Count >= 1 && blue.Count >= 1)
             {
                 Meerkat.Engine.GameSettings settings = Meerkat.Engine.Engine.Instance.GameSettings;
                 settings.red_team = red.ToArray();

@@ -44,9 +44,9 @@ namespace Meerkat.Menus
 
             // The value column is as wide as the widest label, so the layout does not move when
             // the value changes.
-            foreach (string proc in m_labels)
+            foreach (string caption in m_labels)
             {
-                Vector2 size = Font.MeasureString(proc);
+                Vector2 size = Font.MeasureString(caption);
                 if (m_width_caption < size.X)
                 {
                     m_width_caption = (int)size.X;
@@ -56,7 +56,7 @@ namespace Meerkat.Menus
             if (m_size_ticker == Vector2.Zero)
             {
                 Sprite sprite = Application.Instance.ResourceManager.Sprites["left_arrow"];
-                m_size_ticker = new Vector2((float)sprite.Width, (float)sprite.Height);
+                m_size_ticker = new Vector2(sprite.Width, sprite.Height);
             }
 
             m_text_alignment = Alignment.Left;

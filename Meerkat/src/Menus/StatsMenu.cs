@@ -43,8 +43,8 @@ namespace Meerkat.Menus
         /// </summary>
         public override bool Initialize() {
 			m_pages.Clear();
-			Color red_team = new Color(255, 50, 50);
-            Color blue_team = Color.DarkTurquoise;
+			Color red_color = new Color(255, 50, 50);
+            Color blue_color = Color.DarkTurquoise;
             SpriteFont font = Application.Instance.ResourceManager.MenuFont;
             Team red = Engine.Engine.Instance.Logic.RedTeam;
             Team blue = Engine.Engine.Instance.Logic.BlueTeam;
@@ -65,17 +65,17 @@ namespace Meerkat.Menus
 			
 			// Score
 			table.AddRow(new Label("Goals Scored", font, Color.White, this),
-				new Label(String.Format(f, red.StatsCurrentGame.GoalsScored, red.StatsSeries.GoalsScored), font, red_team, this),
-				new Label(String.Format(f, blue.StatsCurrentGame.GoalsScored, blue.StatsSeries.GoalsScored), font, blue_team, this));
+				new Label(String.Format(f, red.StatsCurrentGame.GoalsScored, red.StatsSeries.GoalsScored), font, red_color, this),
+				new Label(String.Format(f, blue.StatsCurrentGame.GoalsScored, blue.StatsSeries.GoalsScored), font, blue_color, this));
 			table.AddRow(new Label("Own Goals", font, Color.White, this),
-				new Label(String.Format(f, red.StatsCurrentGame.OwnGoals, red.StatsSeries.OwnGoals), font, red_team, this),
-				new Label(String.Format(f, blue.StatsCurrentGame.OwnGoals, blue.StatsSeries.OwnGoals), font, blue_team, this));
+				new Label(String.Format(f, red.StatsCurrentGame.OwnGoals, red.StatsSeries.OwnGoals), font, red_color, this),
+				new Label(String.Format(f, blue.StatsCurrentGame.OwnGoals, blue.StatsSeries.OwnGoals), font, blue_color, this));
 			table.AddRow(new Label("Kicks", font, Color.White, this),
-				new Label(String.Format(f, red.StatsCurrentGame.Kicks, red.StatsSeries.Kicks), font, red_team, this),
-				new Label(String.Format(f, blue.StatsCurrentGame.Kicks, blue.StatsSeries.Kicks), font, blue_team, this));
+				new Label(String.Format(f, red.StatsCurrentGame.Kicks, red.StatsSeries.Kicks), font, red_color, this),
+				new Label(String.Format(f, blue.StatsCurrentGame.Kicks, blue.StatsSeries.Kicks), font, blue_color, this));
 			table.AddRow(new Label("Distance ran (km)", font, Color.White, this),
-				new Label(String.Format(vf, red.StatsCurrentGame.DistanceRan, red.StatsSeries.DistanceRan), font, red_team, this),
-				new Label(String.Format(vf, blue.StatsCurrentGame.DistanceRan, blue.StatsSeries.DistanceRan), font, blue_team, this));
+				new Label(String.Format(vf, red.StatsCurrentGame.DistanceRan, red.StatsSeries.DistanceRan), font, red_color, this),
+				new Label(String.Format(vf, blue.StatsCurrentGame.DistanceRan, blue.StatsSeries.DistanceRan), font, blue_color, this));
 			m_pages.Add(new MenuItem[] { table, spacer10, next_button, back_button });
 
 			// This is a 6-column table that holds two items per row, each shown as icon, red and
@@ -97,8 +97,8 @@ namespace Meerkat.Menus
                 Sprite sprite = Application.Instance.ResourceManager.Sprites[item_name];
 
                 row.Add(new Image(sprite, this));
-                row.Add(new Label(String.Format(f, red.StatsCurrentGame.ItemsTaken[(ItemType) i], red.StatsSeries.ItemsTaken[(ItemType) i]), font, red_team, this));
-                row.Add(new Label(String.Format(f, blue.StatsCurrentGame.ItemsTaken[(ItemType) i], blue.StatsSeries.ItemsTaken[(ItemType) i]), font, blue_team, this));
+                row.Add(new Label(String.Format(f, red.StatsCurrentGame.ItemsTaken[(ItemType) i], red.StatsSeries.ItemsTaken[(ItemType) i]), font, red_color, this));
+                row.Add(new Label(String.Format(f, blue.StatsCurrentGame.ItemsTaken[(ItemType) i], blue.StatsSeries.ItemsTaken[(ItemType) i]), font, blue_color, this));
 				
                 if (i % 2 == 0) {
                     table.AddRow(row.ToArray());
@@ -112,8 +112,8 @@ namespace Meerkat.Menus
 			// The Total cells go into the row left open by the loop. If that row already holds one
 			// item, it ends up with 6 cells, and the padding below covers any shorter case.
 			row.Add (new Label("Total", font, Color.White, this));
-			row.Add (new Label(String.Format(f, totals_red, totals_series_red), font, red_team, this));
-			row.Add (new Label(String.Format(f, totals_blue, totals_series_blue), font, blue_team, this));
+			row.Add (new Label(String.Format(f, totals_red, totals_series_red), font, red_color, this));
+			row.Add (new Label(String.Format(f, totals_blue, totals_series_blue), font, blue_color, this));
 			if (row.Count > 0) {
                 while (row.Count < 6) {
                     row.Add(new Label("", this));

@@ -20,20 +20,19 @@ namespace Meerkat.Engine.Views
 
         public static Dictionary<ItemType, string> ItemSpriteNames;
         static Display() {
-            var dict = new Dictionary<ItemType, string>();
-            dict.Add(ItemType.Chaos, "item_chaos");
-            dict.Add(ItemType.Fast, "item_fast");
-            dict.Add(ItemType.Giant, "item_giant");
-            dict.Add(ItemType.Heart, "item_heart");
-            dict.Add(ItemType.Magnet, "item_magnet");
-            dict.Add(ItemType.Random, "item_random");
-            dict.Add(ItemType.Slow, "item_slow");
-            dict.Add(ItemType.Stone, "item_stone");
-            dict.Add(ItemType.Stop, "item_stop");
-            dict.Add(ItemType.Tiny, "item_tiny");
-            dict.Add(ItemType.Trade, "item_trade");
-            dict.Add(ItemType.Wind, "item_wind");
-            ItemSpriteNames = dict;
+            ItemSpriteNames = new Dictionary<ItemType, string>();
+            ItemSpriteNames.Add(ItemType.Chaos, "item_chaos");
+            ItemSpriteNames.Add(ItemType.Fast, "item_fast");
+            ItemSpriteNames.Add(ItemType.Giant, "item_giant");
+            ItemSpriteNames.Add(ItemType.Heart, "item_heart");
+            ItemSpriteNames.Add(ItemType.Magnet, "item_magnet");
+            ItemSpriteNames.Add(ItemType.Random, "item_random");
+            ItemSpriteNames.Add(ItemType.Slow, "item_slow");
+            ItemSpriteNames.Add(ItemType.Stone, "item_stone");
+            ItemSpriteNames.Add(ItemType.Stop, "item_stop");
+            ItemSpriteNames.Add(ItemType.Tiny, "item_tiny");
+            ItemSpriteNames.Add(ItemType.Trade, "item_trade");
+            ItemSpriteNames.Add(ItemType.Wind, "item_wind");
         }
 
         private SpriteBatch m_sprite_batch;
